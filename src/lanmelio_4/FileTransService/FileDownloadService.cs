@@ -59,6 +59,7 @@ namespace FileTransService
             catch
             {
                 WaitServerLink(Localpath, ServerPath);
+                return;
             }
             int everySendLength = 1048576;
             int num2 = Convert.ToInt32(length) / everySendLength;
@@ -79,6 +80,7 @@ namespace FileTransService
                     catch
                     {
                         WaitServerLink(Localpath, ServerPath);
+                        return;
                     }
                     if (filedata != "")
                     {
@@ -106,6 +108,7 @@ namespace FileTransService
                     catch
                     {
                         WaitServerLink(Localpath, ServerPath);
+                        return;
                     }
                     if (filedata != "")
                     {
