@@ -91,7 +91,8 @@ namespace ConvertServer
                 case "isFile":
                     return File.Exists(MapPath(call)) ? "true" : "false";
                 case "GetFileLength":
-                    return File.Exists(MapPath(call)) ? new FileInfo(MapPath(call)).Length.ToString() : "0";
+                    FileInfo file = new FileInfo(MapPath(call));
+                    return file.Exists ? file.Length.ToString() : "0";
                 case "ReceiveString":
                     return ReceiveString(MapPath(call), Convert.FromBase64String(Argument(call, "data")), int.Parse(Argument(call, "index")));
                 case "downfile":
