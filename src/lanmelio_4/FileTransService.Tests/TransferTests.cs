@@ -49,7 +49,7 @@ namespace FileTransService.Tests
         }
 
         [Fact]
-        public void MissingLocalFileUploadsNothing()
+        public void MissingOrUnreadableLocalFileUploadsNothing()
         {
             using (TestServer server = new TestServer())
             {
@@ -57,6 +57,33 @@ namespace FileTransService.Tests
 
                 Assert.Empty(new FileUploadService().UploadFile(server.LocalPath("missing.bin")));
                 Assert.False(Directory.Exists(server.StorePath));
+                server.WriteLocalFile("a.bin", 100);
+                using (new FileStream(server.LocalPath("a.bin"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                {
+                    Assert.Empty(new FileUploadService().UploadFile(server.LocalPath("a.bin")));
+                }
+            }
+        }
+
+        [Fact]
+        public void DownloadThatCannotWriteReportsOnceAndStops()
+        {
+            using (TestServer server = new TestServer())
+            {
+                server.Server.Start();
+                server.WriteLocalFile("a.bin", Piece * 5 / 2);
+                string serverPath = new FileUploadService().UploadFile(server.LocalPath("a.bin")).Values.Single();
+                int errors = 0;
+                FileDownloadService download = new FileDownloadService();
+                download.downloadError = () => errors++;
+
+                using (new FileStream(server.LocalPath("a.bin"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                {
+                    download.DownloadFile(server.LocalPath(""), "a.bin", serverPath);
+                    new FileDownloadService().DownloadFile(server.LocalPath(""), "a.bin", serverPath);
+                }
+
+                Assert.Equal(1, errors);
             }
         }
 

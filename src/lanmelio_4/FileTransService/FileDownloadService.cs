@@ -62,7 +62,7 @@ namespace FileTransService
                 return;
             }
             int everySendLength = 1048576;
-            int num2 = Convert.ToInt32(length) / everySendLength;
+            int num2 = Convert.ToInt32(length / everySendLength);
             int totalLong = num2 + 1;
             for (int i = 0; i <= num2; i++)
             {
@@ -94,7 +94,9 @@ namespace FileTransService
                         }
                         catch
                         {
-                            downloadError();
+                            if (downloadError != null)
+                                downloadError();
+                            return;
                         }
                     }
                 }
@@ -103,7 +105,7 @@ namespace FileTransService
                     string filedata = "";
                     try
                     {
-                        filedata = PubData.Sp_Convert.downfile(ServerPath, (i == num2) ? (Convert.ToInt32(length) % everySendLength) : everySendLength, i, everySendLength);
+                        filedata = PubData.Sp_Convert.downfile(ServerPath, (i == num2) ? Convert.ToInt32(length % everySendLength) : everySendLength, i, everySendLength);
                     }
                     catch
                     {
@@ -116,12 +118,14 @@ namespace FileTransService
                         {
                             FileStream stream = new FileStream(Localpath, FileMode.Append);
                             byte[] buffer = Convert.FromBase64String(filedata);
-                            stream.Write(buffer, 0, (i == num2) ? (Convert.ToInt32(length) % everySendLength) : everySendLength);
+                            stream.Write(buffer, 0, (i == num2) ? Convert.ToInt32(length % everySendLength) : everySendLength);
                             stream.Close();
                         }
                         catch
                         {
-                            downloadError();
+                            if (downloadError != null)
+                                downloadError();
+                            return;
                         }
                     }
                 }

@@ -51,7 +51,7 @@ namespace FileTransService
             bool bUploadYes;
             sendFiles(cf.Filepath, targetPath, name, cf.Length, out bUploadYes);
 
-            if (IsStopUpload)
+            if (IsStopUpload || !bUploadYes)
             {
                 return returnDictionary;
             }
@@ -75,6 +75,7 @@ namespace FileTransService
                             FileProgressUploaded(filePath + "(" + num2 + "/" + num2 + ")", num2, num2);
                         if (AlreadyProgressUploaded != null)
                             AlreadyProgressUploaded(fileLength.ToString(), 0, 1);
+                        bUpload = true;
                         return;
                     }
                 }
@@ -98,7 +99,7 @@ namespace FileTransService
                 return;
             }
 
-            int num = 0;
+            long num = 0;
             string[] strArray = filePath.Split(new char[] { '\\' });
             int sendIndex = 0;
             if (stream.Length == 0)
@@ -148,7 +149,7 @@ namespace FileTransService
                     else
                     {
                         byte[] buffer = new byte[stream.Length - num];
-                        num3 = stream.Read(buffer, 0, Convert.ToInt32(stream.Length) - num);
+                        num3 = stream.Read(buffer, 0, Convert.ToInt32(stream.Length - num));
                         string data = Convert.ToBase64String(buffer);
                         try
                         {
