@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Security.Cryptography;
 using System.Text;
 
 namespace FileTransService
@@ -21,7 +20,6 @@ namespace FileTransService
 
         public Dictionary<string, string> UploadFile(string localPath, string ServerDir, bool IsHashUpload)
         {
-            List<CFileInfo> files = new List<CFileInfo>();
             if (!File.Exists(localPath))
             {
                 return new Dictionary<string, string>();
@@ -63,7 +61,7 @@ namespace FileTransService
         {
             bUpload = false;
             string oldfilepath = targetPath + name;
-            int num2 = ((int)(fileLength / 1048576L)) + 1;
+            int pieceCount = (int)(fileLength / MaxByte) + 1;
             try
             {
                 if (PubData.Sp_Convert.isFile(oldfilepath))
@@ -72,7 +70,7 @@ namespace FileTransService
                     if (oldfilelength >= fileLength)
                     {
                         if (FileProgressUploaded != null)
-                            FileProgressUploaded(filePath + "(" + num2 + "/" + num2 + ")", num2, num2);
+                            FileProgressUploaded(filePath + "(" + pieceCount + "/" + pieceCount + ")", pieceCount, pieceCount);
                         if (AlreadyProgressUploaded != null)
                             AlreadyProgressUploaded(fileLength.ToString(), 0, 1);
                         bUpload = true;
@@ -99,14 +97,12 @@ namespace FileTransService
                 return;
             }
 
-            long num = 0;
-            string[] strArray = filePath.Split(new char[] { '\\' });
+            long sentLength = 0;
             int sendIndex = 0;
             if (stream.Length == 0)
             {
-                int num3;
                 byte[] buffer = new byte[0];
-                num3 = stream.Read(buffer, 0, 0);
+                stream.Read(buffer, 0, 0);
                 string data = Convert.ToBase64String(buffer);
                 try
                 {
@@ -128,12 +124,11 @@ namespace FileTransService
                         stream.Close();
                         return;
                     }
-                    int num3;
-                    if ((stream.Length - num) > everySendLength)
+                    if ((stream.Length - sentLength) > everySendLength)
                     {
                         byte[] buffer = new byte[everySendLength];
-                        num3 = stream.Read(buffer, 0, everySendLength);
-                        num = num + num3;
+                        int readLength = stream.Read(buffer, 0, everySendLength);
+                        sentLength = sentLength + readLength;
                         string data = Convert.ToBase64String(buffer);
                         try
                         {
@@ -148,8 +143,8 @@ namespace FileTransService
                     }
                     else
                     {
-                        byte[] buffer = new byte[stream.Length - num];
-                        num3 = stream.Read(buffer, 0, Convert.ToInt32(stream.Length - num));
+                        byte[] buffer = new byte[stream.Length - sentLength];
+                        stream.Read(buffer, 0, Convert.ToInt32(stream.Length - sentLength));
                         string data = Convert.ToBase64String(buffer);
                         try
                         {
@@ -165,7 +160,7 @@ namespace FileTransService
                     sendIndex++;
 
                     if (FileProgressUploaded != null)
-                        FileProgressUploaded(filePath + "(" + sendIndex + "/" + num2 + ")", 1, 1);
+                        FileProgressUploaded(filePath + "(" + sendIndex + "/" + pieceCount + ")", 1, 1);
                 }
             }
             stream.Close();
