@@ -61,10 +61,10 @@ namespace FileTransService
                 WaitServerLink(Localpath, ServerPath);
                 return;
             }
-            int everySendLength = 1048576;
-            int num2 = Convert.ToInt32(length / everySendLength);
-            int totalLong = num2 + 1;
-            for (int i = 0; i <= num2; i++)
+            int everySendLength = FileUploadService.MaxByte;
+            int lastIndex = Convert.ToInt32(length / everySendLength);
+            int pieceCount = lastIndex + 1;
+            for (int i = 0; i <= lastIndex; i++)
             {
                 if (IsStopUpload)
                 {
@@ -86,10 +86,9 @@ namespace FileTransService
                     {
                         try
                         {
-                            FileStream stream;
-                            stream = new FileStream(Localpath, FileMode.Create);
+                            FileStream stream = new FileStream(Localpath, FileMode.Create);
                             byte[] buffer = Convert.FromBase64String(filedata);
-                            stream.Write(buffer, 0, num2 == 0 ? Convert.ToInt32(length) : everySendLength);
+                            stream.Write(buffer, 0, lastIndex == 0 ? Convert.ToInt32(length) : everySendLength);
                             stream.Close();
                         }
                         catch
@@ -105,7 +104,7 @@ namespace FileTransService
                     string filedata = "";
                     try
                     {
-                        filedata = PubData.Sp_Convert.downfile(ServerPath, (i == num2) ? Convert.ToInt32(length % everySendLength) : everySendLength, i, everySendLength);
+                        filedata = PubData.Sp_Convert.downfile(ServerPath, (i == lastIndex) ? Convert.ToInt32(length % everySendLength) : everySendLength, i, everySendLength);
                     }
                     catch
                     {
@@ -118,7 +117,7 @@ namespace FileTransService
                         {
                             FileStream stream = new FileStream(Localpath, FileMode.Append);
                             byte[] buffer = Convert.FromBase64String(filedata);
-                            stream.Write(buffer, 0, (i == num2) ? Convert.ToInt32(length % everySendLength) : everySendLength);
+                            stream.Write(buffer, 0, (i == lastIndex) ? Convert.ToInt32(length % everySendLength) : everySendLength);
                             stream.Close();
                         }
                         catch
@@ -131,7 +130,7 @@ namespace FileTransService
                 }
 
                 if (FileProgressUploaded != null)
-                    FileProgressUploaded(Localpath + "(" + i + "/" + totalLong + ")", 1, 1);
+                    FileProgressUploaded(Localpath + "(" + i + "/" + pieceCount + ")", 1, 1);
 
             }
 
