@@ -82,14 +82,14 @@ namespace FileTransService
         public CFileInfo(string FilePath)
         {
             _filepath = FilePath;
-            FileInfo fleInfo = new FileInfo(_filepath);
-            if (fleInfo.Exists)
+            FileInfo fileInfo = new FileInfo(_filepath);
+            if (fileInfo.Exists)
             {
-                _extension = fleInfo.Extension;
+                _extension = fileInfo.Extension;
                 _filename = _filepath.Substring(_filepath.LastIndexOf("\\") + 1);
-                _createtime = fleInfo.CreationTime;
-                _changetime = fleInfo.LastWriteTime;
-                _length = fleInfo.Length;
+                _createtime = fileInfo.CreationTime;
+                _changetime = fileInfo.LastWriteTime;
+                _length = fileInfo.Length;
             }
             _stringChangeTime = GetStringchangtime();
         }
@@ -107,9 +107,9 @@ namespace FileTransService
             {
                 using (FileStream fileStream = new FileStream(_filepath, FileMode.Open, FileAccess.Read))
                 {
-                    MD5 mD5 = MD5.Create();
-                    byte[] hash = mD5.ComputeHash(fileStream);
-                    mD5.Clear();
+                    MD5 md5 = MD5.Create();
+                    byte[] hash = md5.ComputeHash(fileStream);
+                    md5.Clear();
 
                     StringBuilder sb = new StringBuilder();
                     for (int i = 0; i < hash.Length; i++)

@@ -11,8 +11,8 @@ namespace FileTransService
 
         static PubData()
         {
-            var file = typeof(PubData).Assembly;
-            ApplicationRootPath = Path.GetDirectoryName(file.Location);
+            var assembly = typeof(PubData).Assembly;
+            ApplicationRootPath = Path.GetDirectoryName(assembly.Location);
         }
 
         public static convert Sp_Convert
